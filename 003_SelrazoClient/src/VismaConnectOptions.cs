@@ -1,0 +1,15 @@
+using SelrazoClient.Data.Visma;
+
+namespace SelrazoClient
+{
+    /// <summary>
+    /// Currently has no members.
+    /// </summary>
+    public class VismaConnectOptions
+    {
+        public VismaConnectOptions()
+        {
+
+        }
+    }
+}
