@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using CefSharp;
 using CefSharp.Wpf;
 using SelrazoClient.Services;
-using Visma.UI.WPF.ContextHelp;
 
 namespace SelrazoClient
 {

@@ -201,7 +201,7 @@ namespace SelrazoClient
                 else if (App.VonToken.refresh_token != null && App.VonToken.HasExpired())
                     if (App.VismaConnectHandler.UpdateRefreshToken())
                     {
-                        App.VismaConnectHandler.SetVismaOnlineUser();
+                        App.VismaConnectHandler.SetGalbemexOnlineUser();
                         App.UpdateClientUser(true);
                     }
             }
@@ -436,6 +436,18 @@ namespace SelrazoClient
                 SourceType.LON);
 
             App.SetSourceCustomers(new List<ISourceCompany> { sc });
+        }
+
+        /// <summary>
+        /// Sends the open sign-in dialog's browser back to the authorization page.
+        /// </summary>
+        public void GoToAuthorizationPage()
+        {
+            Dispatcher.Invoke(() =>
+            {
+                foreach (var loginDialog in OwnedWindows.OfType<LoginDialog>())
+                    loginDialog.Authorization.Browser.Address = App.VismaConnectHandler.GetAutozirationLink();
+            });
         }
 
         public void OpenConcentScreen()

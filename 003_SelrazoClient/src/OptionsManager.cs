@@ -34,6 +34,7 @@ namespace SelrazoClient
         public string RedirectUri => $@"https://{hostName}/login";
         public string MigrationWebPage => $@"https://{hostName}/status";
         public string MigrationApiBaseUri => !_isLocalApi ? $"https://api.{hostName}/api/migrationclient/" : "https://localhost:5001/api/migrationclient/";
+        public string UpdateBaseUri => $"https://{hostName}/update/";
         public List<string> FeatureFlags { get; set; }
         public Dictionary<string, string> ApiSettings { get; set; }
 

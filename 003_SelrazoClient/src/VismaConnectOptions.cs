@@ -1,5 +1,3 @@
-using SelrazoClient.Data.Visma;
-
 namespace SelrazoClient
 {
     /// <summary>

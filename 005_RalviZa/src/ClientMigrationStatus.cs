@@ -7,6 +7,7 @@ namespace RalviZa
         ReuploadFiles = 15,
         Ongoing = 20,
         Error = 30,
+        CouldNotUploadTimeout = 35,
         Done = 40
     }
 }

@@ -13,7 +13,14 @@ namespace RalviZa
         Admin = 3,
         Fkt = 4,
         For = 5,
-        LON = 6
+        LON = 6,
+        VismaBureauStod = 7,
+        BureauAssistenten = 8,
+        VismaAdvisor = 9,
+        AdvisorLonAndLokal = 10,
+        AdvisorLonAndOnline = 11,
+        Logo = 12,
+        FLOP_Login = 13
     }
 
     public class Migration
@@ -84,6 +91,8 @@ namespace RalviZa
                         return "Fel";
                     case ClientMigrationStatus.Done:
                         return "Slutförd";
+                    case ClientMigrationStatus.CouldNotUploadTimeout:
+                        return "Uppladdad med för gammal version";
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
@@ -98,7 +107,8 @@ namespace RalviZa
 
         public bool AoCustNoVisible => false;
 
-        bool isAccountingOffice => ProgramSource == ProgramSource.Bureau || ProgramSource == ProgramSource.Connect;
+        bool isAccountingOffice => ProgramSource == ProgramSource.Bureau || ProgramSource == ProgramSource.Connect ||
+                                   ProgramSource == ProgramSource.VismaBureauStod || ProgramSource == ProgramSource.BureauAssistenten;
 
         private string GetCompanyName()
         {
@@ -138,7 +148,10 @@ namespace RalviZa
 
             if (ProgramSource == ProgramSource.Admin ||
                 ProgramSource == ProgramSource.Fkt ||
-                ProgramSource == ProgramSource.For)
+                ProgramSource == ProgramSource.For ||
+                ProgramSource == ProgramSource.VismaAdvisor ||
+                ProgramSource == ProgramSource.AdvisorLonAndLokal ||
+                ProgramSource == ProgramSource.AdvisorLonAndOnline)
             {
                 return DataPath;
             }

@@ -12,7 +12,11 @@ namespace RalviZa
         CompactFiles = 6,
         FortnoxFiles = 7,
         Fakturering = 8,
-        Forening = 9
+        Forening = 9,
+        BUREAU = 10,
+        ADMIN_LON_ONLINE = 11,
+        ADMIN_LON_LOKALT = 12,
+        LON = Lon
     }
 
     public interface ISourceCompany

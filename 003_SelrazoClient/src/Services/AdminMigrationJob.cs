@@ -29,7 +29,7 @@ namespace SelrazoClient.Services
         /// </summary>
         public async Task<bool> Migrate(Migration migration, CancellationToken cancellationToken)
         {
-            if(migration.HasVismaAdmin == false)
+            if(migration.HasGalbemexAdmin == false)
             {
                 MissingData = migration;
                 return false;

@@ -69,7 +69,7 @@ namespace SelrazoClient.Services
             {
                 var selrazoDate = _migrationApiAdapter.FilesUploadDone(migrationId, App.GetVersion());
                 migration.FilesUploaded = selrazoDate;
-                migration.MigrationStatus = ClientMigrationStatus.Uploaded;
+                migration.MigrationStatus = ClientMigrationStatus.FilesUploaded;
                 return true;
             }
 

@@ -78,9 +78,9 @@ namespace SelrazoClient.Services
             {
                 case SourceType.Lon:
                     return new LonMigrationJob(_migrationApiAdapter, _progressHandler, App.LonHandler);
-                case SourceType.Admin_ComputerSetup:
-                case SourceType.Admin_Online:
-                case SourceType.Admin_Server:
+                case SourceType.BUREAU:
+                case SourceType.ADMIN_LON_ONLINE:
+                case SourceType.ADMIN_LON_LOKALT:
                     return new AdminMigrationJob(_migrationApiAdapter, _progressHandler);
                 default:
                     // Any source type without a job class ends up here. That covers

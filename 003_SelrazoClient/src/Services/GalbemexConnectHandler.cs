@@ -37,6 +37,18 @@ namespace SelrazoClient.Services
             }
         }
 
+        /// <summary>
+        /// Raised once a sign-in code has become a token and a user.
+        /// </summary>
+        public event Action SignedIn;
+
+        public void GetAccessTokenAndSetUser(string code)
+        {
+            GetAccessToken(code);
+            SetGalbemexOnlineUser();
+            SignedIn?.Invoke();
+        }
+
         public void GetAccessToken(string code)
         {
             var queryString = HttpUtility.ParseQueryString("");
@@ -62,7 +74,7 @@ namespace SelrazoClient.Services
         private void RequestAndSaveToken(NameValueCollection queryString)
         {
 
-            HttpContent content = new StringContent(queryString.ToString(), Encoding.UTF8, "application/x-www-form-urlencoded");
+            var content = new StringContent(queryString.ToString(), Encoding.UTF8, "application/x-www-form-urlencoded");
             // The expiry time is set locally right after receipt. Only then is the token stored
             // and persisted, so HasExpired has a time to check against.
             var vonToken = _apiHandler.GetObject<VonToken>("/connect/token", HttpMethod.Post, content).Result;
@@ -106,7 +118,7 @@ namespace SelrazoClient.Services
                 queryString.Add("login_hint", App.VonUserName);
             }
 
-            return $"{_options.GalbemexConnectBaseUri}/connect/authorize?{queryString}";
+            return $"{_options.VismaConnectBaseUri}/connect/authorize?{queryString}";
         }
 
         public string GetLogoutUrl()
@@ -115,7 +127,7 @@ namespace SelrazoClient.Services
 
             queryString.Add("id_token_hint", App.VonToken.id_token);
 
-            return $"{_options.GalbemexConnectBaseUri}/connect/endsession?{queryString}";
+            return $"{_options.VismaConnectBaseUri}/connect/endsession?{queryString}";
         }
 
     }

@@ -38,7 +38,7 @@ namespace SelrazoClient.Services
             {
                 // If the refresh fails, UpdateRefreshToken returns false and the token is deleted.
                 // This code ignores the result and still reads App.VonToken.
-                App.GalbemexConnectHandler.UpdateRefreshToken();
+                App.VismaConnectHandler.UpdateRefreshToken();
                 _apiRequestHandler.SetBearerToken(App.VonToken.access_token);
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using CefSharp;
 using CefSharp.Handler;
 using System.Web;
@@ -11,6 +12,13 @@ namespace SelrazoClient.Services
     public class SelrazoClientSettingsApi
     {
         public string HelpUrl { get; set; }
+        public StartPage StartPage { get; set; } = new StartPage();
+    }
+
+    public class StartPage
+    {
+        public string Title { get; set; }
+        public List<string> StartPageText { get; set; }
     }
 
     /// <summary>
