@@ -30,11 +30,11 @@ namespace SelrazoClient
         public readonly string Scope = "openid email profile migrationtool_api:openid offline_access";
 
         public bool IsDev => _isDev;
-        public string VismaConnectBaseUri => IsProduction ? "https://identity.vismaonline.com" : "https://identity.stage.vismaonline.com";
+        public string VismaConnectBaseUri => ConfigurationManager.AppSettings["IdentityBaseUri"] ?? (IsProduction ? "https://identity.vismaonline.com" : "https://identity.stage.vismaonline.com");
         public string RedirectUri => $@"https://{hostName}/login";
         public string MigrationWebPage => $@"https://{hostName}/status";
-        public string MigrationApiBaseUri => !_isLocalApi ? $"https://api.{hostName}/api/migrationclient/" : "https://localhost:5001/api/migrationclient/";
-        public string UpdateBaseUri => $"https://{hostName}/update/";
+        public string MigrationApiBaseUri => ConfigurationManager.AppSettings["MigrationApiBaseUri"] ?? (!_isLocalApi ? $"https://api.{hostName}/api/migrationclient/" : "https://localhost:5001/api/migrationclient/");
+        public string UpdateBaseUri => ConfigurationManager.AppSettings["UpdateBaseUri"] ?? $"https://{hostName}/update/";
         public List<string> FeatureFlags { get; set; }
         public Dictionary<string, string> ApiSettings { get; set; }
 

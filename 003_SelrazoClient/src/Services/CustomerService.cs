@@ -103,13 +103,21 @@ namespace SelrazoClient.Services
             {
                 if (!silent)
                 {
-                    MessageBox.Show("Ett fel har uppstått vid inloggning.\r\n\r\nProgrammet kommer att avslutas", "Fel vid inloggningen", MessageBoxButton.OK, MessageBoxImage.Error);
+                    ShowLoginError();
                 }
                 App.Trace.Write(e);
             }
             return null;
         }
         public void UpdateConcent() => _migrationApiAdapter.UpdateConcent();
+
+        // The message boxes sit in methods of their own, so that the methods that call them also
+        // run where there is no WPF.
+        private static void ShowLoginError() =>
+            MessageBox.Show("Ett fel har uppstått vid inloggning.\r\n\r\nProgrammet kommer att avslutas", "Fel vid inloggningen", MessageBoxButton.OK, MessageBoxImage.Error);
+
+        private static void ShowCustomersError(string errorId) =>
+            MessageBox.Show($"Ett fel uppstod när kunder skulle hämtas. ErrorId: {errorId}");
 
         private void InitProgressHandler(IProgress<ProgressCallback> progress, int migrationsCount)
         {
@@ -144,7 +152,7 @@ namespace SelrazoClient.Services
                     {
                         var ex = (ApiResponseException)t.Exception.InnerException;
                         App.Trace.Write(ex);
-                        MessageBox.Show($"Ett fel uppstod när kunder skulle hämtas. ErrorId: {ex.ErrorResponse.ErrorId}");
+                        ShowCustomersError(ex.ErrorResponse.ErrorId);
                     }
                 }
             });
