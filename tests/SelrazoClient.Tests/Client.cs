@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
@@ -83,5 +84,12 @@ namespace SelrazoClient.Tests
         }
 
         public static string Text(byte[] data) => Encoding.UTF8.GetString(data);
+    }
+
+    internal class SynchronousProgress : IProgress<RalviZa.ProgressCallback>
+    {
+        private readonly Action<RalviZa.ProgressCallback> _report;
+        public SynchronousProgress(Action<RalviZa.ProgressCallback> report) => _report = report;
+        public void Report(RalviZa.ProgressCallback value) => _report(value);
     }
 }

@@ -20,8 +20,8 @@ namespace SelrazoClient.Tests
         [Fact]
         public void AdminDataPath_is_the_bureau_customers_admin_folder_or_the_company_folder()
         {
-            Assert.Equal(Path.Combine("data", "Bokf", "Admin"), new Migration(ProgramSource.Bureau, SourceType.Admin, true, "data", "A", "5566778899", null, "1").AdminDataPath);
-            Assert.Equal("data", new Migration(ProgramSource.Admin, SourceType.Admin, true, "data", "A", "5566778899", null, null).AdminDataPath);
+            Assert.Equal(Path.Combine("data", "Bokf", "Admin"), new Migration(ProgramSource.VismaBureauStod, SourceType.BUREAU, true, "data", "A", "5566778899", null, "1").AdminDataPath);
+            Assert.Equal("data", new Migration(ProgramSource.VismaAdvisor, SourceType.BUREAU, true, "data", "A", "5566778899", null, null).AdminDataPath);
         }
 
         [Fact]
@@ -68,13 +68,6 @@ namespace SelrazoClient.Tests
             Assert.NotEqual("hemlig text", cipher);
             Assert.Equal("hemlig text", EncryptionDecryption.Decrypt(cipher, "nyckel"));
             Assert.ThrowsAny<Exception>(() => EncryptionDecryption.Decrypt(cipher, "annan"));
-        }
-
-        private class SynchronousProgress : IProgress<ProgressCallback>
-        {
-            private readonly Action<ProgressCallback> _report;
-            public SynchronousProgress(Action<ProgressCallback> report) => _report = report;
-            public void Report(ProgressCallback value) => _report(value);
         }
     }
 }
