@@ -113,6 +113,11 @@ namespace SelrazoClient.Tests
             var failed = Assert.Throws<AggregateException>(() => adapter.FilesUploadDone(Guid.Empty, "1.0.0")).InnerException;
             Assert.Equal("Överflytten " + Guid.Empty + " finns inte", Assert.IsType<ApiResponseException>(failed).ErrorResponse.ErrorMessage);
 
+            // The consent screen's choice reaches the service.
+            App.SendAdminBackup = true;
+            App.CustomerService.UpdateConcent();
+            Assert.True(Client.Server.UploadConsent);
+
             App.DeleteToken();
             App.VonToken = new Models.VonToken { access_token = "unknown", ExpireTime = DateTime.Now.AddHours(1) };
             Assert.Contains("Unauthorized", Assert.Throws<AggregateException>(() => adapter.CreateMigration(company)).InnerException.Message);

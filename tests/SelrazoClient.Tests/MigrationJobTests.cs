@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Admin;
 using Lon;
 using RalviZa;
+using SelrazoClient.Dialogs;
 using SelrazoClient.Services;
 using Xunit;
 
@@ -52,6 +53,27 @@ namespace SelrazoClient.Tests
             Assert.Contains("\"PRIS\":90", Client.Text(files["Articles.gzip"]));
             Assert.Contains("#RAR 0 20240101 20241231", Client.Text(files["Sie_2024-01-01_2024-12-31.gzip"]));
             Assert.Equal("PK", Client.Text(files.Single(f => f.Key.StartsWith("ADMBA_")).Value.Take(2).ToArray()));
+        }
+
+        [Fact]
+        public async Task Saved_settings_decide_what_the_next_migration_sends()
+        {
+            var migrations = await AdminCompanyMigrations(TestDatabase.CreateAdminCompany());
+            App.SendAdminBackup = false;
+            // As OpenSettingsScreen saves the dialog's view model.
+            App.ClientData.SaveAdminSettings(new SettingsViewModel(App.ClientData.AdminMigrationSettings) { SendCustomers = false, SieFilesToSend = 1 });
+
+            await App.CustomerService.MigrateCustomers(migrations, new Progress<ProgressCallback>(), CancellationToken.None);
+
+            var files = Client.UploadedFiles(Client.Server.Migrations.Single()).Keys;
+            Assert.DoesNotContain("Customers.gzip", files);
+            Assert.Equal(new[] { "Sie_2024-01-01_2024-12-31.gzip" }, files.Where(f => f.StartsWith("Sie_")));
+            Assert.DoesNotContain(files, f => f.StartsWith("ADMBA_"));
+
+            // This source keeps its SIE-file choice whatever the dialog says.
+            App.ProgramSource = ProgramSource.AdvisorLonAndOnline;
+            App.ClientData.SaveAdminSettings(new SettingsViewModel(App.ClientData.AdminMigrationSettings) { SendSieFiles = false });
+            Assert.True(App.ClientData.AdminMigrationSettings.SendSieFiles);
         }
 
         [Fact]
