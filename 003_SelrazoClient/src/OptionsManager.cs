@@ -73,7 +73,7 @@ namespace SelrazoClient
                 SaveFilesLocally = true;
             }
             // Production gives "flytthjalp.ralverel.se"; test gives
-            // "stage.flytthjalp.ralverel.se", which all three host-based addresses share.
+            // "stage.flytthjalp.ralverel.se", which the host-based addresses share.
             var subDomain = IsProduction ? "" : "stage.";
             hostName = $"{subDomain}{productName}.{domainName}";
         }
