@@ -40,6 +40,8 @@ namespace MigrationServer
         public string LatestVersion { get; set; } = "1.0.0";
         public bool? UploadConsent { get; private set; }
         public int TokenLifetimeSeconds { get; set; } = 3600;
+        /// <summary>An API call, such as "customers", that fails with a 500 until this is cleared.</summary>
+        public string FailingCall { get; set; }
 
         public static void Main(string[] args)
         {
@@ -162,6 +164,8 @@ namespace MigrationServer
 
         private void MigrationApi(string[] route, System.Collections.Specialized.NameValueCollection query, string body, HttpListenerResponse response)
         {
+            if (route[0] == FailingCall)
+                throw new InvalidOperationException("Anropet " + route[0] + " misslyckades");
             switch (route[0])
             {
                 case "getuserandsettings":

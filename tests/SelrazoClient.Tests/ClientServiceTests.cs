@@ -124,6 +124,32 @@ namespace SelrazoClient.Tests
         }
 
         [Fact]
+        public void A_failed_customers_call_is_traced_for_the_customer_list()
+        {
+            Client.StartAndSignIn("Source=VismaBureauStod");
+            App.SetSourceCustomers(new List<ISourceCompany> { new SourceCompany("Ett AB", "5555555555", true, "a", null, SourceType.BUREAU) });
+            var traceFile = Path.Combine(App.Trace.GetTraceFileDirectory(), App.GetProductName() + ".log");
+            var before = File.Exists(traceFile) ? File.ReadAllText(traceFile).Length : 0;
+            string Traced() => File.Exists(traceFile) ? File.ReadAllText(traceFile).Substring(before) : "";
+            Client.Server.FailingCall = "customers";
+            try
+            {
+                // The message box with the ErrorId comes after the trace line: under Mono it can't be
+                // shown and GetCustomers fails, on Windows it waits for a click; so the test waits
+                // for the trace line only and leaves the task alone.
+                _ = App.CustomerService.GetCustomers();
+                var deadline = DateTime.Now.AddSeconds(20);
+                while (!Traced().Contains("Error: Anropet customers misslyckades") && DateTime.Now < deadline)
+                    System.Threading.Thread.Sleep(100);
+                Assert.Contains("Error: Anropet customers misslyckades", Traced());
+            }
+            finally
+            {
+                Client.Server.FailingCall = null;
+            }
+        }
+
+        [Fact]
         public void A_bureau_file_is_read_and_MergeAdvisor_moves_customer_folders_to_the_current_ids()
         {
             var folder = TestDatabase.NewFolder();

@@ -144,13 +144,13 @@ namespace SelrazoClient.Services
 
             }).ContinueWith(t =>
             {
-                // Only an ApiResponseException shows a message. Other faults are neither traced
-                // nor shown, and migrations stays null.
+                // Only an ApiResponseException shows a message, however deeply the tasks wrap it.
+                // Other faults are neither traced nor shown, and migrations stays null.
                 if (t.Exception != null)
                 {
-                    if (t.Exception.InnerException is ApiResponseException)
+                    if (t.Exception.GetBaseException() is ApiResponseException)
                     {
-                        var ex = (ApiResponseException)t.Exception.InnerException;
+                        var ex = (ApiResponseException)t.Exception.GetBaseException();
                         App.Trace.Write(ex);
                         ShowCustomersError(ex.ErrorResponse.ErrorId);
                     }
