@@ -148,9 +148,8 @@ namespace SelrazoClient.Services
                 // Other faults are neither traced nor shown, and migrations stays null.
                 if (t.Exception != null)
                 {
-                    if (t.Exception.GetBaseException() is ApiResponseException)
+                    if (t.Exception.GetBaseException() is ApiResponseException ex)
                     {
-                        var ex = (ApiResponseException)t.Exception.GetBaseException();
                         App.Trace.Write(ex);
                         ShowCustomersError(ex.ErrorResponse.ErrorId);
                     }
