@@ -30,6 +30,9 @@ namespace RalviZa
         public string Header { get; set; }
         public string Details { get; set; }
 
+        // A report carries a copy, so the worker's later changes don't reach a report not yet shown.
+        public ProgressCallback Copy() => (ProgressCallback)MemberwiseClone();
+
         public void AddValue(double value)
         {
             Value += value;

@@ -19,12 +19,12 @@ namespace RalviZa
         public void Report(double value)
         {
             _progressCallback.AddValue(value);
-            _progress.Report(_progressCallback);
+            _progress.Report(_progressCallback.Copy());
         }
 
         public void Report()
         {
-            _progress.Report(_progressCallback);
+            _progress.Report(_progressCallback.Copy());
         }
 
         public void SetHeader(string header)

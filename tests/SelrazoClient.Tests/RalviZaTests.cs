@@ -22,6 +22,7 @@ namespace SelrazoClient.Tests
         {
             Assert.Equal(Path.Combine("data", "Bokf", "Admin"), new Migration(ProgramSource.VismaBureauStod, SourceType.BUREAU, true, "data", "A", "5566778899", null, "1").AdminDataPath);
             Assert.Equal("data", new Migration(ProgramSource.VismaAdvisor, SourceType.BUREAU, true, "data", "A", "5566778899", null, null).AdminDataPath);
+            Assert.False(new Migration(ProgramSource.LON, SourceType.LON, true, "data", "A", "5566778899", null, null).HasGalbemexAdmin);
         }
 
         [Fact]
