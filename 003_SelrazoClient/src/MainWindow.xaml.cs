@@ -160,14 +160,24 @@ namespace SelrazoClient
 
                     // The download is queued on the dispatcher so that it starts only once the
                     // modal dialog below is pumping messages, and it closes that dialog when it
-                    // finishes.
+                    // finishes or fails; a failure is thrown on to the catch below.
+                    Exception downloadException = null;
                     Application.Current.Dispatcher.InvokeAsync(async () =>
                     {
-                        await vismaUpdate.DownloadAndInstallFile(link, newVersion, progress);
+                        try
+                        {
+                            await vismaUpdate.DownloadAndInstallFile(link, newVersion, progress);
+                        }
+                        catch (Exception e)
+                        {
+                            downloadException = e;
+                        }
                         dialog.Close();
                     });
 
                     dialog.ShowDialog();
+                    if (downloadException != null)
+                        throw downloadException;
                 }
             }
             catch (Exception ex)

@@ -50,10 +50,8 @@ namespace SelrazoClient
                     if (!Guid.TryParse(subDirInfo.Name, out var currentDirectoryName))
                         continue;
 
-                    // Guid.Parse throws on a source customer whose Id is not a GUID. It is thrown
-                    // before sourceCustomer is set, so that folder is skipped without an error
-                    // entry.
-                    sourceCustomer = sourceMigrationXmlData.Customers.FirstOrDefault(e => Guid.Parse(e.Id) == currentDirectoryName);
+                    // A source customer whose Id is not a GUID matches no folder.
+                    sourceCustomer = sourceMigrationXmlData.Customers.FirstOrDefault(e => Guid.TryParse(e.Id, out var id) && id == currentDirectoryName);
                     if (sourceCustomer == null)
                         continue;
 

@@ -279,16 +279,28 @@ namespace SelrazoClient   {
             }
 
             string folder = null;
+            Exception exception = null;
 
              // This blocks the UI thread until the save finishes.
              Task.Run(() => App.CustomerService.SaveFilesLocally(migration)).ContinueWith(t =>
             {
-                if(t.IsCompleted)
+                if(t.IsFaulted)
+                {
+                    exception = t.Exception.GetBaseException();
+                    App.Trace.Write(exception);
+                }
+                else
                 {
                     folder = t.Result;
 
                 }
             }).Wait();
+
+            if (exception != null)
+            {
+                MessageBox.Show(exception.Message, "Spara filer lokalt", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
 
 
             // A null folder means there is nothing to report, so no dialog is shown.

@@ -42,15 +42,15 @@ namespace SelrazoClient
         {
             var configPath = Path.Combine(path, exeFileName + ".config");
             // The read stream is disposed before saving because the same file is rewritten below.
-            var fileStream = File.OpenRead(configPath);
-            var xdoc = XDocument.Load(fileStream);
+            XDocument xdoc;
+            using (var fileStream = File.OpenRead(configPath))
+                xdoc = XDocument.Load(fileStream);
             var xDocRoot = xdoc.Root;
 
             if (xDocRoot is null)
                 return;
 
             var migrationExists = xDocRoot.XPathSelectElement("/configuration/appSettings/add[@key='Visma.Bureau.ShowMigrateCommand']");
-            fileStream.Dispose();
 
             // The setting is added only when absent, so repeated runs leave the file unchanged.
             if (migrationExists is null)
@@ -70,18 +70,20 @@ namespace SelrazoClient
         }
 
         /// <summary>
-        /// Returns null when the program has no App Paths entry under the local machine hive.
+        /// Returns null when the program has no App Paths entry under the local machine hive. An
+        /// entry without a Path value gives the folder of its default value, the program's file.
         /// </summary>
         private string GetAppPath(string exefileName)
         {
             //Fetch key for filename
             string keyPath = $@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\{exefileName}";
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(keyPath);
-
-            if (key != null)
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(keyPath))
             {
-                var path = key.GetValue("Path");
-                return path.ToString();
+                if (key != null)
+                {
+                    var path = key.GetValue("Path") ?? Path.GetDirectoryName(key.GetValue("") as string);
+                    return path?.ToString();
+                }
             }
 
             return null;

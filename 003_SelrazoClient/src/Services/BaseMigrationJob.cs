@@ -90,12 +90,12 @@ namespace SelrazoClient.Services
         private async Task<bool> UploadToS3(byte[] bytes, string preSignedUrl)
         {
             using (var fileStream = new MemoryStream(bytes))
+            using (var httpClient = new HttpClient())
             {
-                var httpClient = new HttpClient();
                 var content = new StreamContent(fileStream);
                 content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
 
-                var response = await httpClient.PutAsync(new Uri(preSignedUrl), content);
+                using var response = await httpClient.PutAsync(new Uri(preSignedUrl), content);
 
                 if (!response.IsSuccessStatusCode)
                 {

@@ -144,14 +144,19 @@ namespace SelrazoClient.Services
 
             }).ContinueWith(t =>
             {
-                // Only an ApiResponseException shows a message, however deeply the tasks wrap it.
-                // Other faults are neither traced nor shown, and migrations stays null.
+                // A fault is traced and shown, however deeply the tasks wrap it, with the ErrorId of an
+                // ApiResponseException; migrations stays null.
                 if (t.Exception != null)
                 {
                     if (t.Exception.GetBaseException() is ApiResponseException ex)
                     {
                         App.Trace.Write(ex);
                         ShowCustomersError(ex.ErrorResponse.ErrorId);
+                    }
+                    else
+                    {
+                        App.Trace.Write(t.Exception.GetBaseException());
+                        ShowCustomersError(null);
                     }
                 }
             });

@@ -47,9 +47,8 @@ namespace SelrazoClient.Services
 
         public ClientUser GetUser(string email, string organizationNumber)
         {
-            // Email and org number go into the query string without URL encoding. A "+" or "&" in
-            // them would change what the server receives.
-            var queryParams = $"?email={email}&organizationNumber={organizationNumber}";
+            // Email and org number are URL encoded, so a "+" or "&" in them reaches the server as it is.
+            var queryParams = $"?email={Uri.EscapeDataString(email)}&organizationNumber={Uri.EscapeDataString(organizationNumber)}";
             return ClientResponseObject<ClientUser>($"getuserbyemail{queryParams}", HttpMethod.Get);
         }
 

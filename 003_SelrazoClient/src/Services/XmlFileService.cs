@@ -83,9 +83,8 @@ namespace SelrazoClient.Services
             var customersElement = xmlDocumentRoot.XPathSelectElement("Customers");
             if (customersElement != null)
             {
-                // Nodes() also returns comments and text. For those nodes every field reads as
-                // missing, so they still produce an XmlCustomer, with Active set to true.
-                foreach (var customerElement in customersElement.Nodes())
+                // Elements() skips comments and text, so only elements become customers.
+                foreach (var customerElement in customersElement.Elements())
                 {
                     var xmlCustomer = new XmlCustomer
                     {
