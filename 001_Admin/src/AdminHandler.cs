@@ -339,7 +339,7 @@ namespace Admin
             {
                 FileName = exeFile,
                 WorkingDirectory = GetAppPath("Path"),
-                Arguments = " /F " + _adminDataPath
+                Arguments = " /F \"" + _adminDataPath + "\""
             };
 
             var process = new Process { StartInfo = startInfo };

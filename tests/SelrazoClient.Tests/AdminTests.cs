@@ -85,6 +85,26 @@ namespace SelrazoClient.Tests
         }
 
         [Fact]
+        public void OpenAdmin_hands_a_data_folder_with_a_space_to_the_program_as_one_argument()
+        {
+            var folder = Path.Combine(TestDatabase.NewFolder(), "Mitt bolag");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "FTG.INI"), "[DataSource]\r\nDBInstance=:" + folder + "\r\nDBName=Company\r\n");
+            // The program stands in for the accounting program: it writes its arguments, one a line.
+            var program = Path.Combine(folder, "SpcsAdm.sh");
+            var arguments = Path.Combine(folder, "arguments.txt");
+            File.WriteAllText(program, "#!/bin/sh\nprintf '%s\\n' \"$@\" > '" + arguments + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x '" + program + "'").WaitForExit();
+
+            new AdminHandler(folder, null).OpenAdmin(program);
+
+            var deadline = DateTime.Now.AddSeconds(20);
+            while ((!File.Exists(arguments) || new FileInfo(arguments).Length == 0) && DateTime.Now < deadline)
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal(new[] { "/F", folder }, File.ReadAllLines(arguments));
+        }
+
+        [Fact]
         public void Validations_list_unrecorded_invoices_and_cost_centers_without_name()
         {
             var clean = new AdminHandler(TestDatabase.CreateAdminCompany(), null);
