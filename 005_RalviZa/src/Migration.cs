@@ -134,7 +134,7 @@ namespace RalviZa
         public string AdminDataPath => GetAdminDataPath();
 
         private string adminFtgIniPath =>
-            _adminFtgIniPath ?? (_adminFtgIniPath = AdminDataPath == null ? null : AdminHelper.GetAdminFtgIniPath(AdminDataPath));
+            _adminFtgIniPath ?? (_adminFtgIniPath = AdminHelper.GetAdminFtgIniPath(AdminDataPath));
 
         public bool HasGalbemexAdmin => adminFtgIniPath != null;
         public bool HasErrors => Errors.Any();
