@@ -380,7 +380,7 @@ namespace Admin
         /// From 2023.1 on, notes come from KUNDNOTE into ANTECK_1. Several notes for one customer
         /// produce duplicate customer rows.
         /// </summary>
-        private const string CustmomersQuery2023_1 = @"SELECT 
+        private const string CustomersQuery2023_1 = @"SELECT 
             k.KUNDNR, 
             k.ORGNR, 
             k.REF,
@@ -428,7 +428,7 @@ namespace Admin
         {
             if (AdminVersion >= 2023.1M)
             {
-                return GetList<Models.Customer>(CustmomersQuery2023_1);
+                return GetList<Models.Customer>(CustomersQuery2023_1);
             }
             return GetList<Models.Customer>(CustomersQuery);
         }
@@ -484,7 +484,7 @@ namespace Admin
         /// Used for 2022 up to but not including 2024. VAT rates come from VATCODE by MOMSKOD from
         /// ARTKNTVAT, using Swedish rates (LANDKOD 'SE'). The rate is -1 when no code matches.
         /// </summary>
-        private const string ArticlesQuery20220 = @"
+        private const string ArticlesQuery2022_0 = @"
             SELECT a.ARTNR,
                    a.BENAEMN,
                    a.ENHKOD,
@@ -628,7 +628,7 @@ namespace Admin
             }
             else if (AdminVersion >= 2022)
             {
-                query = ArticlesQuery20220;
+                query = ArticlesQuery2022_0;
             }
             else
             {

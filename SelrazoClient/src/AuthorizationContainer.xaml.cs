@@ -28,7 +28,7 @@ namespace SelrazoClient
 
         private void InitBrowser()
         {
-            Browser.Address = App.VismaConnectHandler.GetAutozirationLink();
+            Browser.Address = App.VismaConnectHandler.GetAuthorizationLink();
             // Requests go through the client's RequestInterceptor instead of the default handling.
             Browser.RequestHandler = new RequestInterceptor();
         }

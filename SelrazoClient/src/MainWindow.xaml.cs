@@ -456,7 +456,7 @@ namespace SelrazoClient
             Dispatcher.Invoke(() =>
             {
                 foreach (var loginDialog in OwnedWindows.OfType<LoginDialog>())
-                    loginDialog.Authorization.Browser.Address = App.VismaConnectHandler.GetAutozirationLink();
+                    loginDialog.Authorization.Browser.Address = App.VismaConnectHandler.GetAuthorizationLink();
             });
         }
 

@@ -120,7 +120,7 @@ namespace SelrazoClient   {
             Exception exception = null;
 
 
-            var IsCanceled = false;
+            var isCanceled = false;
             // The count is taken before the run and is later compared with HasNoData and
             // Succeeded.
             var totalMigrationsCount = MainCustomerList.SelectedMigrations.Count();
@@ -141,7 +141,7 @@ namespace SelrazoClient   {
 
                     if (t.IsCanceled)
                     {
-                        IsCanceled = true;
+                        isCanceled = true;
                     }
 
                 });
@@ -177,7 +177,7 @@ namespace SelrazoClient   {
             }
             // These messages do not exclude each other, so a canceled run can still show the
             // summaries below.
-            if (IsCanceled)
+            if (isCanceled)
             {
 
                 MessageBox.Show($"Överflytten har avbrutits. Antal företag som har flyttats: {App.CustomerService.Succeeded}", header, MessageBoxButton.OK, MessageBoxImage.Information);
@@ -223,7 +223,7 @@ namespace SelrazoClient   {
             {
                 // The generic error is shown only when no cancel or exception message has already
                 // been shown.
-                if (!IsCanceled && exception == null)
+                if (!isCanceled && exception == null)
                 {
                     CustomMessageBox.Show("Fel vid uppladdning av samtliga kunder.", header, MessageBoxButton.OK, MessageBoxImage.Error);
                 }

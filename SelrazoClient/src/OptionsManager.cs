@@ -137,9 +137,9 @@ namespace SelrazoClient
         /// <summary>
         /// ASCII encoding is exact here because the verifier holds only base64url characters.
         /// </summary>
-        static byte[] sha256(string inputStirng)
+        static byte[] sha256(string inputString)
         {
-            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(inputStirng);
+            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(inputString);
             SHA256Managed sha256 = new SHA256Managed();
             return sha256.ComputeHash(bytes);
         }

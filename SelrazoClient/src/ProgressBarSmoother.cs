@@ -15,7 +15,7 @@ namespace SelrazoClient
                 "SmoothValue",
                 typeof(double),
                 typeof(ProgressBarSmoother),
-                new PropertyMetadata(0.0, changing));
+                new PropertyMetadata(0.0, OnSmoothValueChanged));
 
         public static double GetSmoothValue(DependencyObject obj)
         {
@@ -27,7 +27,7 @@ namespace SelrazoClient
             obj.SetValue(SmoothValueProperty, value);
         }
 
-        private static void changing(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnSmoothValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // Compose hands off from the current animated value, so rapid updates stay continuous;
             // the target must be a ProgressBar or this throws.

@@ -55,7 +55,7 @@ namespace SelrazoClient.Tests
 
             using (var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
             {
-                var redirect = browser.GetAsync(App.VismaConnectHandler.GetAutozirationLink()).Result.Headers.Location;
+                var redirect = browser.GetAsync(App.VismaConnectHandler.GetAuthorizationLink()).Result.Headers.Location;
                 Assert.StartsWith(App.OptionsManager.RedirectUri, redirect.AbsoluteUri);
                 App.VismaConnectHandler.GetAccessTokenAndSetUser(HttpUtility.ParseQueryString(redirect.Query)["code"]);
             }

@@ -18,7 +18,7 @@ namespace SelrazoClient.Services
     /// </summary>
     public class AdminMigrationJob : BaseMigrationJob, IMigrationJob
     {
-        public AdminMigrationJob(IMigrationApiAdapter migrationApiAdapter, ProgressHandler _progressHandler):base(migrationApiAdapter, _progressHandler)
+        public AdminMigrationJob(IMigrationApiAdapter migrationApiAdapter, ProgressHandler progressHandler):base(migrationApiAdapter, progressHandler)
         {
         }
 
@@ -84,7 +84,7 @@ namespace SelrazoClient.Services
         private AdminData GetData(Migration migration, AdminHandler adminHandler, AdminMigrationSettings migrationSettings, bool sendBackupFile)
         {
             var data = adminHandler.GetData(_progressHandler, App.ProgramSourceName, migrationSettings);
-            validateAccountsWithoutName(data.Accounts, migration);
+            ValidateAccountsWithoutName(data.Accounts, migration);
 
             if (sendBackupFile)
             {
@@ -274,7 +274,7 @@ namespace SelrazoClient.Services
             return new UploadedFile(backupFile.FileName, data, "Säkerhetskopia");
         }
 
-        private void validateAccountsWithoutName(List<Account> dataAccounts, Migration migration)
+        private void ValidateAccountsWithoutName(List<Account> dataAccounts, Migration migration)
         {
             if (dataAccounts == null || !dataAccounts.Any())
                 return;

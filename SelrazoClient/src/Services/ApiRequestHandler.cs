@@ -63,8 +63,8 @@ namespace SelrazoClient.Services
             var response = PerformRequest(endPoint, method, content);
             if (response.StatusCode == HttpStatusCode.OK && response.StatusCode != HttpStatusCode.NoContent)
             {
-                var streamTask = await response.Content.ReadAsStringAsync();
-                var data = JsonSerializer.Deserialize<ClientResponse<T>>(streamTask, jsonSerializerOptions);
+                var responseBody = await response.Content.ReadAsStringAsync();
+                var data = JsonSerializer.Deserialize<ClientResponse<T>>(responseBody, jsonSerializerOptions);
                 if (string.IsNullOrEmpty(data.Error))
                 {
                     return data.Payload;
@@ -76,8 +76,8 @@ namespace SelrazoClient.Services
             }
             else if (response.StatusCode == HttpStatusCode.InternalServerError && response.StatusCode != HttpStatusCode.NoContent)
             {
-                var streamTask = await response.Content.ReadAsStringAsync();
-                var data = JsonSerializer.Deserialize<ErrorResponse>(streamTask, jsonSerializerOptions);
+                var responseBody = await response.Content.ReadAsStringAsync();
+                var data = JsonSerializer.Deserialize<ErrorResponse>(responseBody, jsonSerializerOptions);
 
                 throw new ApiResponseException(data, endPoint);
             }

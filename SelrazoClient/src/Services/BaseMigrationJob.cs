@@ -135,7 +135,7 @@ namespace SelrazoClient.Services
 
             // A string is taken as ready JSON and not serialised again, which would otherwise wrap
             // it in quotes.
-            var json = data is string json2 ? json2 : JsonSerializer.Serialize(data, new JsonSerializerOptions());
+            var json = data is string text ? text : JsonSerializer.Serialize(data, new JsonSerializerOptions());
             var buffer = Encoding.UTF8.GetBytes(json);
 
             var zippedBuffer = GzipData(buffer);

@@ -57,7 +57,7 @@ namespace SelrazoClient.Services
             queryString.Add("client_id", _options.ClientId);
             queryString.Add("redirect_uri", _options.RedirectUri);
             // The PKCE verifier has to be the one whose S256 challenge was sent in
-            // GetAutozirationLink. Otherwise the token endpoint rejects the code.
+            // GetAuthorizationLink. Otherwise the token endpoint rejects the code.
             queryString.Add("code_verifier", _options.code_verifier);
             RequestAndSaveToken(queryString);
         }
@@ -96,7 +96,7 @@ namespace SelrazoClient.Services
             return _apiHandler.GetObject<VonIdUser>("/connect/userinfo", HttpMethod.Get).Result;
         }
 
-        public string GetAutozirationLink()
+        public string GetAuthorizationLink()
         {
             var queryString = HttpUtility.ParseQueryString("");
             // A new nonce is made on each call. It is not stored in this class.

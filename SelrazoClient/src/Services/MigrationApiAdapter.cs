@@ -11,7 +11,7 @@ namespace SelrazoClient.Services
     public class MigrationApiAdapter : IMigrationApiAdapter
     {
         private readonly IApiRequestHandler _apiRequestHandler;
-        private bool beaerTokenSet;
+        private bool bearerTokenSet;
 
         public MigrationApiAdapter(IApiRequestHandler apiRequestHandler)
         {
@@ -21,7 +21,7 @@ namespace SelrazoClient.Services
         public void SetBearerToken(string token)
         {
             _apiRequestHandler.SetBearerToken(token);
-            beaerTokenSet = true;
+            bearerTokenSet = true;
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace SelrazoClient.Services
         /// </summary>
         private void Authenticate()
         {
-            if (!beaerTokenSet)
+            if (!bearerTokenSet)
             {
                 _apiRequestHandler.SetBearerToken(App.VonToken.access_token);
             }
@@ -130,9 +130,9 @@ namespace SelrazoClient.Services
             ClientResponseObject<bool>($"updatemigration", HttpMethod.Post, json);
         }
 
-        public SelrazoClientSettingsApi GetSettings(ProgramSource programProgram)
+        public SelrazoClientSettingsApi GetSettings(ProgramSource programSource)
         {
-            return ClientResponseObject<SelrazoClientSettingsApi>($"getsettings/{programProgram}", HttpMethod.Get);
+            return ClientResponseObject<SelrazoClientSettingsApi>($"getsettings/{programSource}", HttpMethod.Get);
         }
 
         public void UpdateConcent()

@@ -71,9 +71,9 @@ namespace SelrazoClient.Services
 
         private void GetSqlServer(MigrationXmlData selrazoData)
         {
-            var SQLServerElement = xmlDocumentRoot.XPathSelectElement("SQLServer");
-            if (SQLServerElement != null)
-                selrazoData.SQLServer = SQLServerElement.Value;
+            var sqlServerElement = xmlDocumentRoot.XPathSelectElement("SQLServer");
+            if (sqlServerElement != null)
+                selrazoData.SQLServer = sqlServerElement.Value;
         }
 
         private void GetXmlCustomers(MigrationXmlData selrazoData)
