@@ -255,12 +255,11 @@ namespace Admin
 
             if (!string.IsNullOrEmpty(jsonInvoiceAttachment3))
             {
-                var edi = new SourceObject()
+                adminData.AdminObjects.Add(new SourceObject()
                 {
                     FileMeta = new FileMeta("EDI.gzip", "Edi"),
                     Json = jsonInvoiceAttachment3
-                };
-                adminData.AdminObjects.Add(edi);
+                });
             }
         }
 

@@ -349,7 +349,7 @@ namespace SelrazoClient
                 )
                 .Select(c =>
                 {
-                    Guid? companyGuid = Guid.TryParse(c.OnlineCompanyId, out var value) ? value : (Guid?)null;
+                    Guid? companyGuid = Guid.TryParse(c.OnlineCompanyId, out var value) ? value : null;
                     return new SourceCompany(c.Name, c.OrgNo, c.Active, c.DataPath, companyGuid, SourceType.BUREAU)
                     {
                         SalaryDBName = c.SalaryDBName,

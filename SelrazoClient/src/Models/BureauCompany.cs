@@ -11,7 +11,7 @@ namespace SelrazoClient.Models
         {
             Name = name;
             OrgNo = orgNo;
-            OnlineCompanyId = Guid.TryParse(onlineCompanyId, out var id) && id != Guid.Empty ? id : (Guid?)null;
+            OnlineCompanyId = Guid.TryParse(onlineCompanyId, out var id) && id != Guid.Empty ? id : null;
         }
 
         public string Name { get; }

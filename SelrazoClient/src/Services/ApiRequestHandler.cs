@@ -45,12 +45,8 @@ namespace SelrazoClient.Services
             }
                 
 
-            var options = new JsonSerializerOptions
-            {
-                PropertyNameCaseInsensitive = true
-            };
             var data = await response.Content.ReadAsStringAsync();
-            return JsonSerializer.Deserialize<T>(data, options);            
+            return JsonSerializer.Deserialize<T>(data, jsonSerializerOptions);            
         }
 
         /// <summary>

@@ -117,13 +117,12 @@ namespace SelrazoClient.Services
                 CustomerName = migration.Name,
                 CustomerId = migration.CustomerId,
 
-                AoCustomerId = App.IsAccountingOffice ? (Guid?)user.CustomerId : null
+                AoCustomerId = App.IsAccountingOffice ? user.CustomerId : null
             };
 
             progressHandler.Report($"Skapar ny överflytt till {App.TargetProgramName}");
 
-            var migrationId = _migrationApiAdapter.CreateMigration(createMigrationDto);
-            migration.Id = migrationId;
+            migration.Id = _migrationApiAdapter.CreateMigration(createMigrationDto);
         }
 
         protected UploadedFile PrepareFile<T>(T data, FileMeta fileMeta = null)

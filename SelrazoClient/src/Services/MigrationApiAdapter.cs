@@ -92,9 +92,7 @@ namespace SelrazoClient.Services
         public Guid CreateMigration(CreateMigrationDto createMigrationDto)
         {
             var json = System.Text.Json.JsonSerializer.Serialize(createMigrationDto);
-            var result = ClientResponseObject<Guid>($"createmigration", HttpMethod.Post, json);
-
-            return result;
+            return ClientResponseObject<Guid>($"createmigration", HttpMethod.Post, json);
         }
 
         public string GetSignedUrl(Guid migrationId, Guid fileId)
